@@ -167,6 +167,7 @@ public class GameManager : MonoBehaviour {
 
 					startAudio02.Stop();
 					startAudio03.Play();
+					startBGM = true;
 				}
 			}
 		}
@@ -195,9 +196,8 @@ public class GameManager : MonoBehaviour {
 		}
 		else if(state.nameHash == talkingState) {
 			if(currentManAudio < 0) {
-				// A silent line must match this text exactly. The woman's check below accepts both
-				// capitalisations, but this one accepts only "(Silence)".
-				if(manSpeech.text.Equals("... (Silence)") == false) {
+				// A silent line, in either capitalisation, plays no clip.
+				if((manSpeech.text.Equals("... (silence)") == false) && (manSpeech.text.Equals("... (Silence)") == false)) {
 					// The int overload excludes the max, so any index is valid, but an empty list
 					// would throw.
 					currentManAudio = Random.Range(0, manAudioList.Length);
