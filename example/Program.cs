@@ -19,10 +19,7 @@ public static class Program {
 			if(int.TryParse(line, out number) == true && number >= 1 && number <= visible.Length) {
 				target = visible[number - 1].gameObject;
 			}
-			for(int i = 0; i < 5; i++) {
-				Engine.Step(frame, target);
-			}
-			Engine.Step(frame, target, true);
+			click(target);
 			run(5);
 			print();
 		}
@@ -118,10 +115,15 @@ public static class Program {
 		return option;
 	}
 
-	public static void run(float seconds) {
+	public static void run(float seconds, GameObject underMouse = null) {
 		for(int i = 0; i < Math.Round(seconds / frame); i++) {
-			Engine.Step(frame);
+			Engine.Step(frame, underMouse);
 		}
+	}
+
+	public static void click(GameObject target) {
+		run(5 * frame, target);
+		Engine.Step(frame, target, true);
 	}
 
 	static float alpha(GameObject o) {

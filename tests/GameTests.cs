@@ -1,20 +1,12 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class GameTests {
-	const float frame = 1f / 30;
-
-	static void run(float seconds, GameObject underMouse = null) {
-		for(int i = 0; i < Math.Round(seconds / frame); i++) {
-			Engine.Step(frame, underMouse);
-		}
-	}
-
 	static float alpha(Component component) {
 		return component.GetComponent<Renderer>().material.color.a;
 	}
@@ -27,15 +19,10 @@ public class GameTests {
 		return GameManager.instance;
 	}
 
-	static void click(Option option) {
-		run(0.1f, option.gameObject);
-		Engine.Step(frame, option.gameObject, true);
-	}
-
 	static OptionGroup chooseFirstLine(GameManager game) {
 		OptionGroup woman = game.currentOptions.options[0].targetGroup;
 		run(1);
-		click(game.currentOptions.options[0]);
+		click(game.currentOptions.options[0].gameObject);
 		run(1.5f);
 		return woman;
 	}
@@ -116,7 +103,7 @@ public class GameTests {
 		Option chosen = game.currentOptions.options[0];
 		Option other = game.currentOptions.options[1];
 		OptionGroup woman = chosen.targetGroup;
-		click(chosen);
+		click(chosen.gameObject);
 		run(0.5f);
 		Assert.InRange(chosen.transform.position.x, 3.6f, 7.9f);
 		Assert.InRange(alpha(other), 0.01f, 0.9f);
@@ -132,7 +119,7 @@ public class GameTests {
 		run(0.5f);
 		Assert.True(alpha(woman.options[1]) > 0);
 
-		click(woman.options[0]);
+		click(woman.options[0].gameObject);
 		run(2);
 		Assert.Equal(0, alpha(game.manSpeechFade));
 		Assert.Equal(1, alpha(game.womanSpeechFade));
@@ -145,13 +132,13 @@ public class GameTests {
 		run(1);
 		Option chosen = game.currentOptions.options[0];
 		Vector3 place = chosen.transform.position;
-		click(chosen.targetGroup.options[0]);
+		click(chosen.targetGroup.options[0].gameObject);
 		run(1);
 		Assert.Equal(0, alpha(game.womanSpeechFade));
 
-		click(chosen);
+		click(chosen.gameObject);
 		run(0.4f);
-		click(chosen);
+		click(chosen.gameObject);
 		run(0.6f);
 		Assert.Equal(place.x, chosen.transform.position.x, 0.001f);
 	}
@@ -185,7 +172,7 @@ public class GameTests {
 	public void aFinalLineShowsItsEndingWhileTheSkyAndCloudsTurn() {
 		foreach(bool isMain in new bool[] { true, false }) {
 			GameManager game = load(false);
-			click(chooseFirstLine(game).options.Single(option => option.isMain == isMain));
+			click(chooseFirstLine(game).options.Single(option => option.isMain == isMain).gameObject);
 			Fade ending = isMain == true ? game.mainEnding : game.alternativeEnding;
 			Fade otherEnding = isMain == true ? game.alternativeEnding : game.mainEnding;
 			run(3.5f);
@@ -204,7 +191,7 @@ public class GameTests {
 	[Fact]
 	public void aClickAfterAnEndingRestartsWithoutTheIntro() {
 		GameManager game = load(false);
-		click(chooseFirstLine(game).options[0]);
+		click(chooseFirstLine(game).options[0].gameObject);
 		run(2);
 		Engine.Step(frame, null, true);
 		run(0.1f);
