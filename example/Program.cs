@@ -127,12 +127,11 @@ public static class Program {
 	}
 
 	static float alpha(GameObject o) {
-		Renderer renderer = o.GetComponent<Renderer>();
-		return renderer == null ? 0 : renderer.material.color.a;
+		return o.GetComponent<Renderer>().material.color.a;
 	}
 
 	static Option[] visibleOptions() {
-		return Engine.objects.Where(o => o.GetComponent<Option>() != null && alpha(o) > 0).Select(o => o.GetComponent<Option>()).ToArray();
+		return Engine.objects.Select(o => o.GetComponent<Option>()).Where(option => option != null && alpha(option.gameObject) > 0).ToArray();
 	}
 
 	static void print() {
