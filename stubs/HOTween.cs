@@ -10,18 +10,18 @@ namespace Holoville.HOTween {
 		internal Vector3 endValue;
 		internal Action onComplete;
 
-		public TweenParms Prop(string p_propName, object p_endVal) {
-			property = p_propName;
-			endValue = (Vector3)p_endVal;
+		public TweenParms Prop(string propertyName, object endValue) {
+			property = propertyName;
+			this.endValue = (Vector3)endValue;
 			return this;
 		}
 
-		public TweenParms OnComplete(Action p_function) {
-			onComplete = p_function;
+		public TweenParms OnComplete(Action function) {
+			onComplete = function;
 			return this;
 		}
 
-		public TweenParms AutoKill(bool p_active) {
+		public TweenParms AutoKill(bool active) {
 			return this;
 		}
 	}
@@ -29,12 +29,12 @@ namespace Holoville.HOTween {
 	public static class HOTween {
 		private static Tweens tweens;
 
-		public static void To(object p_target, float p_duration, TweenParms p_parms) {
+		public static void To(object target, float duration, TweenParms parms) {
 			if(tweens == null || Engine.objects.Contains(tweens.gameObject) == false) {
 				tweens = new GameObject("HOTween").AddComponent<Tweens>();
 			}
-			PropertyInfo property = p_target.GetType().GetProperty(p_parms.property);
-			tweens.running.Add(new Tween { target = p_target, property = property, from = (Vector3)property.GetValue(p_target), parms = p_parms, duration = p_duration });
+			PropertyInfo property = target.GetType().GetProperty(parms.property);
+			tweens.running.Add(new Tween { target = target, property = property, from = (Vector3)property.GetValue(target), parms = parms, duration = duration });
 		}
 	}
 
